@@ -24,7 +24,7 @@ public class EGTween : MonoBehaviour {
         target.components.RemoveAll(c => c is EGTween);
     }
 
-    // Linear and looping: on by "speed" degrees a second in the direction of "z" turns.
+    // Linear and looping: turns at "speed" degrees a second in the direction of "z".
     void Update() {
         transform.zAngle += Math.Sign((float) args["z"]) * (float) args["speed"] * Time.deltaTime;
     }
