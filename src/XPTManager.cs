@@ -18,7 +18,11 @@ public class XPTManager : MonoBehaviour {
     
     public string ANDROID_GAME_ID;
     public string IOS_GAME_ID;
+#if UNITY_IOS
+    public string GAME_ID { get { return IOS_GAME_ID; }}
+#else
     public string GAME_ID { get { return ANDROID_GAME_ID; }}
+#endif
     
     public int GAME_VERSION = 1;
 
@@ -66,7 +70,9 @@ public class XPTManager : MonoBehaviour {
         r.SendWebRequest().completed += (AsyncOperation w) => {
             if (w.isDone) {
                 Debug.Log(r.downloadHandler.text);
-                rewardScore = JsonConvert.DeserializeObject<Dictionary<string, int>>(r.downloadHandler.text)[GAME_ID];
+                try {
+                    rewardScore = JsonConvert.DeserializeObject<Dictionary<string, int>>(r.downloadHandler.text)[GAME_ID];
+                } catch (Exception e) { Debug.Log(e); }
                 if (cb != null) {
                     cb();
                 }

@@ -19,7 +19,7 @@ public class XPTWebViewController : MonoBehaviour {
     
     public int currentTopMargin;
 
-    int HIDDING_MARGIN = Screen.height - 1;
+    int HIDDING_MARGIN;
     int TOP_PADDING = 100;
     int WEBVIEW_TO_PANEL_PADDING = 120;
 
@@ -37,6 +37,7 @@ public class XPTWebViewController : MonoBehaviour {
         panelRectTransform = GetComponent<RectTransform>();
         Application.targetFrameRate = 60;
         WEBVIEW_TO_PANEL_PADDING = (int) (WEBVIEW_TO_PANEL_PADDING / currentCanvas.scaleFactor);
+        HIDDING_MARGIN = Screen.height - 1;
         currentTopMargin = HIDDING_MARGIN;
         webViewObject.Init((msg) => {
             try {

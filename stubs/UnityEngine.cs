@@ -72,7 +72,6 @@ namespace UnityEngine {
 
     public static class Time { public static float deltaTime = 1f / 60; }
 
-    // The engine's own part: the scene, what is posted for the main thread, the frame.
     public class Engine : SynchronizationContext {
         public static List<GameObject> objects = new();
         public static ConcurrentQueue<Action> posted = new();

@@ -1,4 +1,4 @@
-// Replacement for the WaitForUpdate helper: awaiting it goes on at the next frame, from what was posted for the main thread.
+// Replacement for the WaitForUpdate helper: awaiting it goes on at the next frame.
 using System.Runtime.CompilerServices;
 
 public class WaitForUpdate {

@@ -2,7 +2,7 @@
 using UnityEngine;
 
 public class WebViewObject : MonoBehaviour {
-    public string url, script;
+    public string url;
     public int topMargin;
     public bool visible;
     Action<string> fromJS, onLoaded, onStarted;
@@ -17,7 +17,7 @@ public class WebViewObject : MonoBehaviour {
         onLoaded?.Invoke(url);
     }
 
-    public void EvaluateJS(string js) { script = js; }
+    public void EvaluateJS(string js) { }
     public void SetMargins(int left, int top, int right, int bottom) { topMargin = top; }
     public void SetVisibility(bool v) { visible = v; }
 

@@ -39,6 +39,10 @@ public class Tests {
 
     [Fact]
     public void BaseScoreIsTheGamesEntryFromTheServer() {
+        var ran = false;
+        Scene().RequestRewardScore(() => ran = true);
+        Second();
+        Assert.True(ran);
         var server = new HttpListener();
         server.Prefixes.Add("http://127.0.0.1:8765/base-scores/");
         server.Start();
