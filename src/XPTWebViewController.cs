@@ -114,10 +114,9 @@ public class XPTWebViewController : MonoBehaviour {
         webViewObject.SetVisibility(true);
         
         gameObject.Tween(gameObject.GetInstanceID(), currentTopMargin, TOP_PADDING, 0.6f, TweenScaleFunctions.CubicEaseInOut, (ITween<float> f) => {
-            var val = f.CurrentValue;
             currentTopMargin = (int) f.CurrentValue;
             if (f.CurrentValue > WEBVIEW_TO_PANEL_PADDING) {
-                webViewObject.SetMargins(0, (int)val + WEBVIEW_TO_PANEL_PADDING, 0, 0);
+                webViewObject.SetMargins(0, (int)f.CurrentValue + WEBVIEW_TO_PANEL_PADDING, 0, 0);
             }
             canvasGroup.alpha = f.CurrentProgress * 0.6f;
         }, (ITween<float> t) => {
@@ -129,7 +128,6 @@ public class XPTWebViewController : MonoBehaviour {
 
     public void Hide() {
         gameObject.Tween(gameObject.GetInstanceID(), currentTopMargin, HIDDING_MARGIN, 0.6f, TweenScaleFunctions.CubicEaseInOut, (ITween<float> f) => {
-            var val = f.CurrentValue;
             currentTopMargin = (int) f.CurrentValue;
             webViewObject.SetMargins(0, (int)f.CurrentValue + WEBVIEW_TO_PANEL_PADDING, 0, 0);
 
