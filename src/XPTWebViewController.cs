@@ -53,7 +53,7 @@ public class XPTWebViewController : MonoBehaviour {
                     if (webViewUsage == WebViewUsage.LOGIN) {
                         Hide();
                     }
-                };
+                }
             } catch (Exception e) { Debug.Log(e); }
         }, false, "", 
         (msg) => {
